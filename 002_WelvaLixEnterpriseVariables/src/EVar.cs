@@ -58,7 +58,7 @@ namespace WelvaLix.EnterpriseVariables
                     {
                         // A null Inputs means a plain read of the stored value; any non-null
                         // dictionary, even an empty one, runs the name as an expression instead.
-                        T retVal = Inputs == null? This.Get(Name): This.Exec(Name, Inputs);
+                        T retVal = (T)(Inputs == null? This.Get(Name): This.Exec(Name, Inputs));
 
                         // The connection string is traced only through HidePassword, so no
                         // password reaches trace listeners.

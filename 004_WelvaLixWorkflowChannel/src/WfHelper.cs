@@ -10,7 +10,8 @@ using System.ServiceModel;
 using System.Threading;
 using System.Activities.XamlIntegration;
 using System.Diagnostics;
-using WelvaLix.WorkflowChannel.Repository;
+using WelvaLix.EnterpriseVariables;
+using Variable = WelvaLix.EnterpriseVariables.Variable;
 
 namespace WelvaLix.WorkflowChannel
 {
@@ -105,6 +106,7 @@ namespace WelvaLix.WorkflowChannel
                 // These handlers only trace. EndRun and Run replace Completed with one that builds
                 // the reply.
                 wfapp = new WorkflowApplication(wf, diargs);
+                wfapp.Extensions.Add(new ConsoleTrackingParticipant());
                 wfapp.Idle = delegate(WorkflowApplicationIdleEventArgs args)
                 {
                     Trace.WriteLine(string.Format("[{0}] Worfklow '{1}' Idle", args.InstanceId, name));
