@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Configuration;
+using WelvaLix.WorkflowChannel;
 using WelvaLix.EnterpriseVariables;
 using Xunit;
 using Xunit.Abstractions;
@@ -38,6 +41,17 @@ namespace Enterprise.Tests
 
             var error = Assert.Throws<ConfigurationErrorsException>(() => EConfig.GetConnectionString("Unknown"));
             Assert.Equal("Missing a connectionString 'Unknown' in the  'ms.Environment/dbConnections' config section", error.Message);
+        }
+
+        [Fact]
+        public void A_custom_binding_names_the_workflow_transport_with_its_repository()
+        {
+            // Mono's CustomBinding(string) names a binding without reading the configuration.
+            var bindings = (BindingsSection)ConfigurationManager.GetSection("system.serviceModel/bindings");
+            var binding = new CustomBinding();
+            bindings.CustomBinding.Bindings["wfAgentBinding"].ApplyConfiguration(binding);
+
+            Assert.Equal(Repository.ConnectionString, binding.Elements.Find<WorkflowTransportBindingElement>().RepositoryConnectionString);
         }
     }
 

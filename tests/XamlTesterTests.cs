@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// 005's two jobs, each run as the README starts it: mono XamlTesterLauncher.exe FILE.
+    /// </summary>
+    public class XamlTesterTests
+    {
+        private static List<string> Run(string file, params string[] expected)
+        {
+            var directory = AppDomain.CurrentDomain.BaseDirectory;
+            var start = new ProcessStartInfo("mono", "XamlTesterLauncher.exe \"" + Path.Combine(directory, "Xaml", file) + "\"")
+            {
+                WorkingDirectory = directory,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            var lines = new List<string>();
+            using (var process = Process.Start(start))
+            {
+                process.ErrorDataReceived += (s, e) => { };
+                process.BeginErrorReadLine();
+                var deadline = DateTime.UtcNow.AddSeconds(90);
+                try
+                {
+                    foreach (var line in expected)
+                    {
+                        if (line == "\n")
+                        {
+                            process.StandardInput.WriteLine();
+                            continue;
+                        }
+                        string read;
+                        do
+                        {
+                            read = process.StandardOutput.ReadLine();
+                            Assert.True(read != null && DateTime.UtcNow < deadline, "The tester ended or timed out before: " + line + "\n" + string.Join("\n", lines));
+                            lines.Add(read);
+                        }
+                        while (!read.Contains(line));
+                    }
+                }
+                finally
+                {
+                    process.Kill();
+                    process.WaitForExit();
+                }
+            }
+            return lines;
+        }
+
+        [Fact]
+        public void A_workflow_runs_and_runs_again_on_Enter()
+        {
+            var lines = Run("Workflow.xaml", "Deserializing xaml (Creating activity) ...", "Hello from the workflow, count = 21", "Worfklow Completed",
+                "Workflow has been completed", "\n", "Upper: DONE", "Worfklow Completed");
+
+            Assert.Equal(2, lines.FindAll(l => l.Contains("Hello from the workflow, count = 21")).Count);
+        }
+
+        [Fact]
+        public void A_service_waits_at_the_first_free_port()
+        {
+            Run("ServiceActivity.xaml", "ServiceContractName = IOrderService, namespace = ", "Service waiting at: http://localhost:8981/Service");
+
+            var taken = new TcpListener(IPAddress.Any, 8981);
+            taken.Start();
+            try
+            {
+                Run("Service.xamlx", "ServiceContractName = IOrderService, namespace = http://welvalix/test/orders", "Service waiting at: http://localhost:8982/Service");
+            }
+            finally
+            {
+                taken.Stop();
+            }
+        }
+    }
+}
