@@ -1,6 +1,4 @@
 using System;
-using EnterpriseVariables.Model;
-using EnterpriseVariables.EntityFramework;
 using ManageableServicesConsole.UserControls;
 using System.Windows.Forms;
 using System.Xml.Linq;

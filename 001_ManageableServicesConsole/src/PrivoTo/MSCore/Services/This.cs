@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Linq;
 using System.Linq;
 using System.Reflection;
+using WelvaLix.EnterpriseVariables;
 
 namespace PrivoTo.MSCore.Services
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -14,7 +15,7 @@ using ManageableServicesConsole.UserControls;
 
 namespace ManageableServicesConsole.UserControls
 {
-    public sealed class WorkflowViewPanel : System.Windows.Forms.UserControl
+    public sealed class WorkflowDesignerUserControl : System.Windows.Forms.UserControl
     {
         // All variables
         private System.Windows.Forms.Integration.ElementHost elementHost1;
@@ -23,7 +24,7 @@ namespace ManageableServicesConsole.UserControls
         //State
         WorkflowDesigner wd = null;
 
-        public WorkflowViewPanel()
+        public WorkflowDesignerUserControl()
         {
             //
             // elementHost1
@@ -42,7 +43,7 @@ namespace ManageableServicesConsole.UserControls
             elementHost1.TabStop = false;
             elementHost1.Text = "elementHost1";
             //
-            // WorkflowViewPanel
+            // WorkflowDesignerUserControl
             //
             this.Controls.Add(elementHost1);
             // Must be set before AddDesigner runs, because the designer copies this flag into its
@@ -65,11 +66,27 @@ namespace ManageableServicesConsole.UserControls
 
         public string Xaml
         {
+            get
+            {
+                // Flush writes the designer's current state into Text.
+                this.wd.Flush();
+                return this.wd.Text;
+            }
             set
             {
                 this.LoadWorkflow(value);
             }
         }
+
+        /// <summary>
+        /// Put into the context items of each designer created afterwards.
+        /// </summary>
+        public TemplateFactoryItem FactoryContextItem { get; set; }
+
+        /// <summary>
+        /// The assemblies that each designer created afterwards offers to its expressions.
+        /// </summary>
+        public IList<AssemblyName> ReferencedAssemblies { get; set; }
 
         public string GetErrorMessage()
         {
@@ -128,6 +145,10 @@ namespace ManageableServicesConsole.UserControls
             // previous designer and its state entirely.
             this.wd = new System.Activities.Presentation.WorkflowDesigner();
             this.wd.Context.Items.GetValue<ReadOnlyState>().IsReadOnly = this.DesignerReadOnly;
+            if (this.FactoryContextItem != null)
+                this.wd.Context.Items.SetValue(this.FactoryContextItem);
+            if (this.ReferencedAssemblies != null)
+                this.wd.Context.Items.SetValue(new AssemblyContextControlItem { ReferencedAssemblyNames = this.ReferencedAssemblies });
 
             // Null and empty markup both fall back to the default activity, so Load always gets
             // parseable input.
