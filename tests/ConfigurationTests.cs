@@ -20,9 +20,9 @@ namespace Enterprise.Tests
     public class ConfigurationTests
     {
         [Fact]
-        public void GetVariable_resolves_the_plain_name_and_caches_it()
+        public void GetVariable_resolves_the_machine_alias_then_the_plain_name_and_caches_it()
         {
-            Assert.Equal("hello from default", EConfig.GetVariable("@Greeting@"));
+            Assert.Equal("test region", EConfig.GetVariable("@Region@"));
             Assert.Equal("plain value", EConfig.GetVariable("Plain"));
 
             var variables = (NameValueCollection)ConfigurationManager.GetSection("ms.Environment/variables");
@@ -34,8 +34,9 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void GetConnectionString_falls_back_to_the_plain_name_then_the_default()
+        public void GetConnectionString_takes_the_machine_alias_then_the_plain_name_then_the_default()
         {
+            Assert.Equal("Server=127.0.0.1;Database=Reports", EConfig.GetConnectionString("Reports"));
             Assert.Equal(Repository.ConnectionString, EConfig.GetConnectionString("VariablesDbConnection"));
             Assert.Equal("Server=fallback", EConfig.GetConnectionString("Unknown", "Server=fallback"));
 

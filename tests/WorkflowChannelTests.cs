@@ -1,4 +1,9 @@
 using System;
+using System.Activities;
+using System.Activities.XamlIntegration;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using WelvaLix.WorkflowChannel;
@@ -12,7 +17,7 @@ namespace Enterprise.Tests
     /// </summary>
     public class WorkflowChannelTests
     {
-        private const string Header = @"<Activity x:Class=""Test.{0}"" xmlns=""http://schemas.microsoft.com/netfx/2009/xaml/activities"" xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml"" xmlns:ssc=""clr-namespace:System.ServiceModel.Channels;assembly=System.ServiceModel"">
+        private const string Header = @"<Activity x:Class=""Test.{0}"" xmlns=""http://schemas.microsoft.com/netfx/2009/xaml/activities"" xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml"" xmlns:s=""clr-namespace:System;assembly=mscorlib"" xmlns:ssc=""clr-namespace:System.ServiceModel.Channels;assembly=System.ServiceModel"">
   <x:Members>
     <x:Property Name=""_inMessage"" Type=""InArgument(ssc:Message)"" />
     {1}
@@ -40,6 +45,33 @@ namespace Enterprise.Tests
             var error = Assert.Throws<ArgumentException>(() => Request("http://localhost/workflow.svc?xaml=Test.ByPass"));
 
             Assert.StartsWith("The scheme http specified in address is not supported.", error.Message);
+        }
+
+        private static Message Run(string body, string members = "")
+        {
+            var request = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "urn:test/Process", "order 42");
+            using (var xaml = new MemoryStream(Encoding.UTF8.GetBytes(Workflow("Run", members, body))))
+            {
+                var application = new WorkflowApplication(ActivityXamlServices.Load(xaml), new Dictionary<string, object> { { "_inMessage", request } });
+                return WfHelper.Run(application, TimeSpan.FromSeconds(60), request);
+            }
+        }
+
+        [Fact]
+        public void Run_replies_with_the_out_message_an_empty_reply_or_a_fault()
+        {
+            var reply = Run(@"<Assign x:TypeArguments=""ssc:Message"" To=""[_outMessage]"" Value=""[Message.CreateMessage(_inMessage.Version, &quot;urn:test/Done&quot;, &quot;echo: &quot; + _inMessage.GetBody(Of String)())]"" />",
+                @"<x:Property Name=""_outMessage"" Type=""OutArgument(ssc:Message)"" />");
+            Assert.Equal("urn:test/Done", reply.Headers.Action);
+            Assert.Equal("echo: order 42", reply.GetBody<string>());
+
+            var empty = Run(@"<WriteLine Text=""no reply"" />");
+            Assert.Equal("urn:test/ProcessResponse", empty.Headers.Action);
+            Assert.False(empty.IsFault);
+
+            var fault = Run(@"<Throw Exception=""[New InvalidOperationException(&quot;order refused&quot;)]"" />");
+            Assert.True(fault.IsFault);
+            Assert.Equal("order refused", MessageFault.CreateFault(fault, int.MaxValue).Reason.GetMatchingTranslation().Text);
         }
     }
 }

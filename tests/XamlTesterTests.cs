@@ -69,6 +69,14 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void A_failing_workflow_reports_its_exception_and_completes()
+        {
+            var lines = Run("Failing.xaml", "before the failure", "UnhandledException", "System.InvalidOperationException: the order was refused", "Worfklow Completed");
+
+            Assert.DoesNotContain(lines, l => l.Contains("after the failure"));
+        }
+
+        [Fact]
         public void A_service_waits_at_the_first_free_port()
         {
             Run("ServiceActivity.xaml", "ServiceContractName = IOrderService, namespace = ", "Service waiting at: http://localhost:8981/Service");
