@@ -162,7 +162,7 @@ namespace System.Activities.XamlIntegration
     /// A "prefix:Name" value of an XName member is handed on as "{namespace}Name", since Mono's
     /// System.Xaml gives its type converters no namespace resolver.
     /// </summary>
-    internal class BuilderReader : XamlReader
+    internal class BuilderReader : System.Activities.Debugger.XamlDebuggerXmlReader
     {
         private readonly XamlReader inner;
         private readonly XamlType builderType;
@@ -175,34 +175,15 @@ namespace System.Activities.XamlIntegration
         private readonly Dictionary<string, string> namespaces = new Dictionary<string, string>();
 
         public BuilderReader(XamlReader inner)
+            : base(inner, null)
         {
             this.inner = inner;
             this.builderType = inner.SchemaContext.GetXamlType(typeof(ActivityBuilder));
         }
 
-        public override bool IsEof
-        {
-            get { return this.inner.IsEof; }
-        }
-
         public override XamlMember Member
         {
             get { return this.member ?? this.inner.Member; }
-        }
-
-        public override NamespaceDeclaration Namespace
-        {
-            get { return this.inner.Namespace; }
-        }
-
-        public override XamlNodeType NodeType
-        {
-            get { return this.inner.NodeType; }
-        }
-
-        public override XamlSchemaContext SchemaContext
-        {
-            get { return this.inner.SchemaContext; }
         }
 
         public override XamlType Type
