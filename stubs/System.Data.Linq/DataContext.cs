@@ -1,5 +1,6 @@
 // Stand-in for LINQ to SQL's DataContext (System.Data.Linq). SQL Server cannot be had here, so it
 // reads and writes the mapped tables of a MariaDB database through MySqlConnector.
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Linq.Mapping;
 using System.Globalization;
@@ -12,6 +13,8 @@ namespace System.Data.Linq
 {
     public class DataContext : IDisposable
     {
+        // The mapped columns of each entity type, read by reflection once.
+        private static readonly ConcurrentDictionary<Type, List<Column>> mappings = new ConcurrentDictionary<Type, List<Column>>();
         private readonly string connectionString;
         private readonly Dictionary<Type, object> tables = new Dictionary<Type, object>();
         // Every entity read through this context, with the column values it had when read.
@@ -54,14 +57,16 @@ namespace System.Data.Linq
                 connection.Open();
                 using (var reader = command.ExecuteReader())
                 {
+                    // The mapped column of each field of the result, found once per query.
+                    var fields = Enumerable.Range(0, reader.FieldCount)
+                        .Select(i => mapping.FirstOrDefault(c => string.Equals(c.Name, reader.GetName(i), StringComparison.OrdinalIgnoreCase))).ToArray();
                     while (reader.Read())
                     {
                         var row = Activator.CreateInstance<TResult>();
-                        for (int i = 0; i < reader.FieldCount; i++)
+                        for (int i = 0; i < fields.Length; i++)
                         {
-                            var column = mapping.FirstOrDefault(c => string.Equals(c.Name, reader.GetName(i), StringComparison.OrdinalIgnoreCase));
-                            if (column != null)
-                                column.SetValue(row, ToType(reader.GetValue(i), column.Type));
+                            if (fields[i] != null)
+                                fields[i].SetValue(row, ToType(reader.GetValue(i), fields[i].Type));
                         }
                         this.readRows.Add(new KeyValuePair<object, object[]>(row, mapping.Select(c => c.GetValue(row)).ToArray()));
                         result.Add(row);
@@ -125,6 +130,11 @@ namespace System.Data.Linq
         }
 
         private static List<Column> Columns(Type entity)
+        {
+            return mappings.GetOrAdd(entity, Map);
+        }
+
+        private static List<Column> Map(Type entity)
         {
             var columns = new List<Column>();
             foreach (var member in entity.GetMembers(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
