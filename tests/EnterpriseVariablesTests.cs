@@ -26,6 +26,13 @@ namespace Enterprise.Tests
   <Assign x:TypeArguments=""x:Int32"" To=""[sum]"" Value=""[inp0 + inp1]"" />
 </Activity>";
 
+        public const string GreetWorkflow = @"<Activity x:Class=""Test.Greet"" xmlns=""http://schemas.microsoft.com/netfx/2009/xaml/activities"" xmlns:x=""http://schemas.microsoft.com/winfx/2006/xaml"">
+  <x:Members>
+    <x:Property Name=""text"" Type=""OutArgument(x:String)"" />
+  </x:Members>
+  <Assign x:TypeArguments=""x:String"" To=""[text]"" Value=""Grüße aus Zürich"" />
+</Activity>";
+
         [Fact]
         public void GetValue_evaluates_the_stored_expression()
         {
@@ -79,6 +86,9 @@ namespace Enterprise.Tests
             var outputs = new EVar.Get<IDictionary<string, object>> { Name = "ev.Add", Inputs = new Dictionary<string, object> { { "inp0", 10 }, { "inp1", 20 } } }.Value;
             Assert.Equal(30, outputs["sum"]);
             Assert.Throws<ArgumentException>(() => EVar.Exec("ev.Add", 1, 2, 3));
+
+            Repository.AddVariable("ev.Greet", "System.Collections.Generic.IDictionary<System.String, System.Object>", GreetWorkflow);
+            Assert.Equal("Grüße aus Zürich", EVar.Exec("ev.Greet")["text"]);
         }
 
         [Fact]
@@ -100,6 +110,18 @@ namespace Enterprise.Tests
             var error = Assert.Throws<Exception>(() => EVar.GetValue<int>("ev.Missing"));
 
             Assert.Equal("Variable [*, 1]ev.Missing doesn't exist in the repository", error.Message);
+        }
+
+        [Fact]
+        public void The_row_of_the_own_environment_wins_and_another_applications_row_is_not_found()
+        {
+            Repository.AddVariable("ev.Scoped", "Int32", "0", environmentScope: 0, id: "00000000-0000-0000-0000-0000000000e1");
+            Repository.AddVariable("ev.Scoped", "Int32", "1", environmentScope: 1, id: "ffffffff-0000-0000-0000-0000000000e1");
+            Repository.AddVariable("ev.Other", "Int32", "2", applicationScope: "App.Other", environmentScope: 1);
+
+            Assert.Equal(1, EVar.GetValue<int>("ev.Scoped"));
+            Assert.Equal("1", EVar.GetValue("ev.Scoped"));
+            Assert.Throws<Exception>(() => EVar.GetValue<int>("ev.Other"));
         }
     }
 }

@@ -11,11 +11,14 @@ namespace Enterprise.Tests
     {
         public const string ConnectionString = "Server=127.0.0.1;Port=3307;Database=LocalRepository2;User ID=repository;Password=repository";
 
-        public static void AddVariable(string name, string type, string value, int category = 0, string applicationScope = "*", int environmentScope = 0, bool? @readonly = false, bool? checkOut = true)
+        /// <summary>
+        /// Replaces the rows of that name, or, given an id, the row of that id only.
+        /// </summary>
+        public static void AddVariable(string name, string type, string value, int category = 0, string applicationScope = "*", int environmentScope = 0, bool? @readonly = false, bool? checkOut = true, string id = null)
         {
-            Execute("delete from Variables where name = @name; insert into Variables (id, name, variableType, applicationScope, environmentScope, `readonly`, category, defaultValue, runtimeValue, createdDT, checkOut) " +
+            Execute("delete from Variables where " + (id == null ? "name = @name" : "id = @id") + "; insert into Variables (id, name, variableType, applicationScope, environmentScope, `readonly`, category, defaultValue, runtimeValue, createdDT, checkOut) " +
                 "values (@id, @name, @type, @app, @env, @ro, @category, @value, @value, now(), @checkOut)",
-                "@id", Guid.NewGuid(), "@name", name, "@type", type, "@app", applicationScope, "@env", environmentScope, "@ro", @readonly, "@category", category, "@value", value, "@checkOut", checkOut);
+                "@id", id ?? Guid.NewGuid().ToString(), "@name", name, "@type", type, "@app", applicationScope, "@env", environmentScope, "@ro", @readonly, "@category", category, "@value", value, "@checkOut", checkOut);
         }
 
         public static object Scalar(string sql, params object[] parameters)

@@ -46,10 +46,10 @@ namespace WelvaLix.EnterpriseVariables
             using (var repository = new RepositoryDataContext(connectionString))
             {
                 // A row matches on a case-insensitive name, the current application scope or the
-                // "*" or null wildcard, and the current environment or 0. FirstOrDefault has no
-                // ordering, so when a scoped row and a wildcard row both match, either may come
-                // back.
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                // "*" or null wildcard, and the current environment or 0. When a scoped row and a
+                // wildcard row both match, the scoped row comes first.
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 // A missing variable is reported as "[scope, environment]name", e.g. "[*,
@@ -70,7 +70,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -87,7 +88,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -103,7 +105,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -142,8 +145,9 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
-                    && (v.applicationScope == ascope || ascope == "*" || v.applicationScope == null)
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                    && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", ascope, escope, variableName));
@@ -162,7 +166,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -195,7 +200,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -214,7 +220,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)
@@ -234,7 +241,8 @@ namespace WelvaLix.EnterpriseVariables
             // case-insensitive Compare used elsewhere, and the defaultValue is always read
             // whatever IsDesignTime says.
             var variable = repository.ExecuteQuery<Variable>(
-                @"select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1} or ApplicationScope = {3}) and (EnvironmentScope = {2} or EnvironmentScope = 0)", variableName, ascope, escope, DBNull.Value).FirstOrDefault();
+                @"select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1} or ApplicationScope is null) and (EnvironmentScope = {2} or EnvironmentScope = 0)" +
+                @" order by case when ApplicationScope = '*' or ApplicationScope is null then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, ascope, escope).FirstOrDefault();
             if (variable == null)
                 throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", ascope, escope, variableName));
             return VariablesHelper.Evaluation(variable.defaultValue, variable.variableType);
@@ -251,7 +259,8 @@ namespace WelvaLix.EnterpriseVariables
             var escope = EnvironmentScope;
             using (var repository = new RepositoryDataContext(connectionString))
             {
-                var variable = repository.Variables.FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
+                var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
+                    .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
                     && (v.applicationScope == ascope || v.applicationScope == "*" || v.applicationScope == null)
                     && (v.environmentScope == escope || v.environmentScope == 0));
                 if (variable == null)

@@ -17,9 +17,8 @@ namespace WelvaLix.EnterpriseVariables
     {
         public static IDictionary<string, object> Execute(string xamlText, IDictionary<string, object> inputs)
         {
-            // The XAML is read as ASCII, so any non-ASCII character in the workflow text becomes
-            // '?' before loading.
-            using (var xamlMemoryStream = new MemoryStream(Encoding.ASCII.GetBytes(xamlText)))
+            // The XAML is read as UTF-8, the encoding an XML document without a declaration has.
+            using (var xamlMemoryStream = new MemoryStream(Encoding.UTF8.GetBytes(xamlText)))
             {
                 var activity = ActivityXamlServices.Load(xamlMemoryStream);
                 // Both branches stop the workflow with a TimeoutException after 60 seconds; the
@@ -56,7 +55,7 @@ namespace WelvaLix.EnterpriseVariables
             // them; removing one makes expressions that rely on it fail to compile.
             settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = System.Reflection.Assembly.GetExecutingAssembly().FullName, Import = typeof(This).Namespace });
             settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Activities", Import = "System.Activities" });
-            settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Activities", Import = "System.Activities.Expression" });
+            settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Activities", Import = "System.Activities.Expressions" });
             settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Activities", Import = "System.Activities.Statements" });
             settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Activities", Import = "Microsoft.VisualBasic" });
             settings.ImportReferences.Add(new VisualBasicImportReference { Assembly = "System.Data.Linq", Import = "System.Data.Linq" });
@@ -114,9 +113,16 @@ namespace WelvaLix.EnterpriseVariables
             {
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    // GetTypes can throw ReflectionTypeLoadException for an assembly whose
-                    // dependencies cannot be loaded, which ends the search.
-                    type = a.GetTypes().FirstOrDefault(t => t.FullName == typeName);
+                    // GetTypes throws ReflectionTypeLoadException for an assembly whose
+                    // dependencies cannot all be loaded; the types that did load are searched.
+                    try
+                    {
+                        type = a.GetTypes().FirstOrDefault(t => t.FullName == typeName);
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException e)
+                    {
+                        type = e.Types.FirstOrDefault(t => t != null && t.FullName == typeName);
+                    }
                     if (type != null)
                     {
                         break;
