@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Linq;
+using System.IO;
+using System.Reflection;
 using PrivoTo.MSCore.Services;
 using Xunit;
 
@@ -53,6 +55,9 @@ namespace Enterprise.Tests
             Repository.AddVariable("cs.Add", "System.Collections.Generic.IDictionary<System.String, System.Object>", EnterpriseVariablesTests.AddWorkflow, category: 1);
 
             Assert.Equal(7, This.Exec("cs.Add", new Dictionary<string, object> { { "inp0", 3 }, { "inp1", 4 } })["sum"]);
+
+            Repository.AddVariable("cs.Greet", "System.Collections.Generic.IDictionary<System.String, System.Object>", EnterpriseVariablesTests.GreetWorkflow, category: 1);
+            Assert.Equal("Grüße aus Zürich", This.Exec("cs.Greet", null)["text"]);
         }
 
         [Fact]
@@ -65,6 +70,27 @@ namespace Enterprise.Tests
             Assert.Throws<Exception>(() => This.Get("cs.Scoped"));
             This.EnvironmentScope = 2;
             Assert.Equal("scoped", This.Get<string>("cs.Scoped"));
+        }
+
+        [Fact]
+        public void The_row_of_the_own_scope_wins_over_the_wildcard_row()
+        {
+            Repository.AddVariable("cs.Override", "String", "\"default\"", id: "00000000-0000-0000-0000-0000000000c1");
+            Repository.AddVariable("cs.Override", "String", "\"orders\"", applicationScope: "App.Orders", environmentScope: 2, id: "ffffffff-0000-0000-0000-0000000000c1");
+            This.ApplicationScope = "App.Orders";
+            This.EnvironmentScope = 2;
+
+            Assert.Equal("orders", This.Get("cs.Override"));
+            Assert.Equal("orders", This.Get<string>("cs.Override", new Dictionary<string, object>()));
+        }
+
+        [Fact]
+        public void A_type_is_found_past_an_assembly_whose_types_cannot_all_load()
+        {
+            // The console's own assembly holds types that need the WPF designer, which Mono lacks.
+            Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XamlTesterLauncher.exe"));
+
+            Assert.Equal("XamlTesterLauncher.Program", VariablesHelper.GetType("XamlTesterLauncher.Program", true).FullName);
         }
     }
 }

@@ -32,10 +32,11 @@ namespace PrivoTo.MSCore.Services
             var environmentScope = EnvironmentScope;
             using (var repositoryContext = new DataContext(repository))
             {
-                // Rows for the exact scope and the wildcard scope can both match, and the query
-                // has no ORDER BY, so FirstOrDefault may return either one.
+                // Rows for the exact scope and the wildcard scope can both match; the rows of the
+                // exact scope come first.
                 var variable = repositoryContext.ExecuteQuery<Variables>(
-                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                     " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
 
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
@@ -55,7 +56,8 @@ namespace PrivoTo.MSCore.Services
             using (var repositoryContext = new DataContext(repository))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
-                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                     " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
 
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
@@ -74,7 +76,8 @@ namespace PrivoTo.MSCore.Services
             using (var repositoryContext = new DataContext(repository))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
-                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                     " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
 
@@ -92,7 +95,8 @@ namespace PrivoTo.MSCore.Services
             using (var repositoryContext = new DataContext(repository))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(""+
-                    "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                    "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                    " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
 
@@ -111,7 +115,8 @@ namespace PrivoTo.MSCore.Services
             var environmentScope = EnvironmentScope;
 
             var variable = repository.ExecuteQuery<Variables>(
-                "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
 
             if (variable == null)
                 throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
@@ -151,7 +156,8 @@ namespace PrivoTo.MSCore.Services
             using (var repositoryContext = new DataContext(repository))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
-                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})", variableName, applicationScope, environmentScope).FirstOrDefault();
+                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
+                     " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
                 if (variable == null)
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", applicationScope, environmentScope, variableName));
 

@@ -159,9 +159,7 @@ namespace PrivoTo.MSCore.Services
 				{
 					this.SendPropertyChanging();
 					this._readonly = value;
-					// The event names "@readonly" while the property is read by reflection as
-					// "readonly", so handlers that match on the name will not match.
-					this.SendPropertyChanged("@readonly");
+					this.SendPropertyChanged("readonly");
 				}
 			}
 		}

@@ -14,9 +14,8 @@ namespace PrivoTo.MSCore.Services
     {
         public static IDictionary<string, object> Execute(string xamlText, IDictionary<string, object> inputs)
         {
-            // The text is encoded as ASCII, so any non-ASCII character in the stored XAML is
-            // replaced before it is loaded.
-            using (MemoryStream stream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(xamlText)))
+            // The text is encoded as UTF-8, the encoding an XML document without a declaration has.
+            using (MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xamlText)))
             {
                 Activity handler = ActivityXamlServices.Load(stream);
                 // Both paths stop the workflow after 60 seconds; with null inputs the overload
@@ -98,9 +97,16 @@ namespace PrivoTo.MSCore.Services
             {
                 foreach (var item in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    // GetTypes throws if an assembly's types cannot all be loaded, which stops the
-                    // search.
-                    runtimeType = item.GetTypes().FirstOrDefault(a => a.FullName == typeName);
+                    // GetTypes throws if an assembly's types cannot all be loaded; the types that
+                    // did load are searched.
+                    try
+                    {
+                        runtimeType = item.GetTypes().FirstOrDefault(a => a.FullName == typeName);
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        runtimeType = e.Types.FirstOrDefault(a => a != null && a.FullName == typeName);
+                    }
                     if (runtimeType != null)
                     {
                         break;
