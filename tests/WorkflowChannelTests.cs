@@ -47,13 +47,14 @@ namespace Enterprise.Tests
             Assert.StartsWith("The scheme http specified in address is not supported.", error.Message);
         }
 
-        private static Message Run(string body, string members = "")
+        private static Message Run(string body, string members = "", UnhandledExceptionAction onError = UnhandledExceptionAction.Terminate, int seconds = 60)
         {
             var request = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "urn:test/Process", "order 42");
             using (var xaml = new MemoryStream(Encoding.UTF8.GetBytes(Workflow("Run", members, body))))
             {
                 var application = new WorkflowApplication(ActivityXamlServices.Load(xaml), new Dictionary<string, object> { { "_inMessage", request } });
-                return WfHelper.Run(application, TimeSpan.FromSeconds(60), request);
+                application.OnUnhandledException = e => onError;
+                return WfHelper.Run(application, TimeSpan.FromSeconds(seconds), request);
             }
         }
 
@@ -72,6 +73,9 @@ namespace Enterprise.Tests
             var fault = Run(@"<Throw Exception=""[New InvalidOperationException(&quot;order refused&quot;)]"" />");
             Assert.True(fault.IsFault);
             Assert.Equal("order refused", MessageFault.CreateFault(fault, int.MaxValue).Reason.GetMatchingTranslation().Text);
+
+            // An aborted workflow never completes: the wait ends with the timeout.
+            Assert.Throws<TimeoutException>(() => Run(@"<Throw Exception=""[New InvalidOperationException(&quot;order refused&quot;)]"" />", onError: UnhandledExceptionAction.Abort, seconds: 2));
         }
     }
 }

@@ -207,9 +207,9 @@ namespace WelvaLix.WorkflowChannel
         }
 
         /// <summary>
-        /// Runs the workflow and blocks until Completed sets the reply. Here a workflow that closes
-        /// without "_outMessage" gets an empty reply whose action is the request action plus
-        /// "Response".
+        /// Runs the workflow and blocks until Completed sets the reply, or throws TimeoutException
+        /// when the timeout passes first. Here a workflow that closes without "_outMessage" gets an
+        /// empty reply whose action is the request action plus "Response".
         /// </summary>
         public static Message Run(WorkflowApplication wfa, TimeSpan timeout, Message request)
         {
@@ -254,7 +254,8 @@ namespace WelvaLix.WorkflowChannel
             
             wfa.Run(timeout);
 
-            wfc.WaitOne();
+            if (!wfc.WaitOne(timeout == TimeSpan.MaxValue ? Timeout.InfiniteTimeSpan : timeout))
+                throw new TimeoutException(string.Format("[{0}] Workflow has not been completed within {1}", wfa.Id, timeout));
 
             return requestMessage;
         }

@@ -54,9 +54,7 @@ namespace WelvaLix.WorkflowChannel
 
         public override bool CanBuildChannelListener<TChannel>(BindingContext context)
         {
-            // Throws instead of returning false, so asking whether a listener can be built fails
-            // outright.
-            throw new NotSupportedException("Listener is not supported");
+            return false;
         }
 
         public override IChannelFactory<TChannel> BuildChannelFactory<TChannel>(BindingContext context)
