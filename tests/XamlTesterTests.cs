@@ -43,7 +43,8 @@ namespace Enterprise.Tests
                         string read;
                         do
                         {
-                            read = process.StandardOutput.ReadLine();
+                            var next = process.StandardOutput.ReadLineAsync();
+                            read = next.Wait(TimeSpan.FromSeconds(90)) ? next.Result : null;
                             Assert.True(read != null && DateTime.UtcNow < deadline, "The tester ended or timed out before: " + line + "\n" + string.Join("\n", lines));
                             lines.Add(read);
                         }
@@ -91,6 +92,9 @@ namespace Enterprise.Tests
             {
                 taken.Stop();
             }
+
+            // A plain workflow with a Receive and no x:Class, with text outside ASCII.
+            Run("ServiceSequence.xaml", "namespace = http://welvalix/test/bestellungen", "Service waiting at: http://localhost:8981/Service");
         }
     }
 }

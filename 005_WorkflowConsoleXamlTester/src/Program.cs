@@ -73,9 +73,9 @@ namespace WorkflowConsoleXamlTester
                         }
                     }
 
-                    // ASCII decoding turns any byte above 127 into '?'. The XML readers below
-                    // parse this string.
-                    string xaml = Encoding.ASCII.GetString(text);
+                    // Decoded as UTF-8, as the raw bytes are read by the plain workflow path. The
+                    // XML readers below parse this string.
+                    string xaml = Encoding.UTF8.GetString(text);
                     // The choice between running a workflow and hosting a service is made once per
                     // shared-memory read. It then holds for every repeat of the inner loop.
                     bool isWorkflowService = IsWorkflowService(xaml);
@@ -95,8 +95,8 @@ namespace WorkflowConsoleXamlTester
 
                             // Load xaml
                             Activity activity = null;
-                            // The plain workflow is loaded from the raw bytes, not from the
-                            // decoded string, so the two paths can see different text.
+                            // The plain workflow is loaded from the raw bytes, which the XAML
+                            // reader decodes as UTF-8 like the string above.
                             using (var ms = new MemoryStream(text))
                             {
                                 activity = ActivityXamlServices.Load(ms);
@@ -187,10 +187,10 @@ namespace WorkflowConsoleXamlTester
                             {
                                 // create a workflow service
                                 ActivityBuilder theBuilder = deserializedObject as ActivityBuilder;
-                                // A non-service document is assumed to come back as an
-                                // ActivityBuilder from the builder reader. Its Implementation
-                                // becomes the hosted body.
-                                var theActivity = theBuilder.Implementation;
+                                // A document with x:Class comes back as an ActivityBuilder from the
+                                // builder reader, and its Implementation becomes the hosted body;
+                                // any other document is the activity itself.
+                                var theActivity = theBuilder != null ? theBuilder.Implementation : (Activity)deserializedObject;
                                 host = new WorkflowServiceHost(theActivity, new Uri(strUri));
                             }
                             // Metadata is published over HTTP GET at the base address.
@@ -294,7 +294,7 @@ namespace WorkflowConsoleXamlTester
         static XName GetContractName(string xaml)
         {
             // Prefixes are collected in document order before the Receive is reached. A prefix
-            // declared twice makes Add throw.
+            // declared again replaces the earlier declaration.
             Dictionary<string, string> namespaces = new Dictionary<string, string>();
             var r = new StringReader(xaml);
             using (var reader = XmlReader.Create(r))
@@ -304,7 +304,7 @@ namespace WorkflowConsoleXamlTester
                 {
                     if (xamlReader.Namespace != null)
                     {
-                        namespaces.Add(xamlReader.Namespace.Prefix, xamlReader.Namespace.Namespace);
+                        namespaces[xamlReader.Namespace.Prefix] = xamlReader.Namespace.Namespace;
                     }
                     else if (xamlReader.Type != null && xamlReader.Type.UnderlyingType == typeof(Receive))
                     {
