@@ -30,6 +30,12 @@ namespace Enterprise.Tests
 
                 Assert.Equal(Color.Red, status.ForeColor);
                 Assert.Contains("Invalid URI", status.Text);
+
+                // A plain SOAP 1.1 request, with no addressing Action header, also reaches the address.
+                request.Text = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><Ping xmlns=\"urn:test\" /></s:Body></s:Envelope>";
+                ((Button)form.Controls.Find("buttonFire", true)[0]).PerformClick();
+
+                Assert.Contains("Invalid URI", status.Text);
             }
         }
     }

@@ -22,6 +22,7 @@ namespace WcfClient1 {
 
 		private void buttonFire_Click(object sender, EventArgs e) {
 			dynamic channel = null;
+			ChannelFactory<IOutputChannel> cf = null;
 			richTextBoxStatus.Clear();
 			richTextBoxStatus.ForeColor = Color.Red;
 			try {
@@ -40,7 +41,7 @@ namespace WcfClient1 {
 						// The string names a binding in the application configuration; net.wf
 						// addresses use one and every other scheme uses the other.
 						CustomBinding binding = new CustomBinding(address.Uri.Scheme == "net.wf" ? "wfAgentBinding" : "customHttpSoap12");
-						ChannelFactory<IOutputChannel> cf = new ChannelFactory<IOutputChannel>(binding, address);
+						cf = new ChannelFactory<IOutputChannel>(binding, address);
 						channel = cf.CreateChannel();
 						(channel as IOutputChannel).Send(message);
 						((IClientChannel)channel).Close();
@@ -59,14 +60,20 @@ namespace WcfClient1 {
 					else if ((channel as IOutputChannel).State != CommunicationState.Closed)
 						(channel as IOutputChannel).Close();
 				}
+				if (cf != null)
+					cf.Abort();
 				richTextBoxStatus.AppendText(cex.Message);
 			} catch (Exception ex) {
+				// Aborting the factory aborts the channel it made as well.
+				if (cf != null)
+					cf.Abort();
 				richTextBoxStatus.AppendText(ex.Message);
 			}
 		} //buttonFire_Click
 
 		private void buttonInvoke_Click(object sender, EventArgs e) {
 			dynamic channel = null;
+			ChannelFactory<IRequestChannel> cf = null;
 			richTextBoxStatus.Clear();
 			richTextBoxStatus.ForeColor = Color.Red;
 			try {
@@ -76,7 +83,7 @@ namespace WcfClient1 {
 					Message messageOut = Message.CreateMessage(reader, int.MaxValue, messageVersion);
 					EndpointAddress address = new EndpointAddress(comboBoxAddressInvoke.Text);
 					CustomBinding binding = new CustomBinding(address.Uri.Scheme == "net.wf" ? "wfAgentBinding" : "customHttpSoap12");
-					ChannelFactory<IRequestChannel> cf = new ChannelFactory<IRequestChannel>(binding, address);
+					cf = new ChannelFactory<IRequestChannel>(binding, address);
 					channel = cf.CreateChannel();
 					Message result = (channel as IRequestChannel).Request(messageOut);
 					((IClientChannel)channel).Close();
@@ -90,6 +97,8 @@ namespace WcfClient1 {
 					else if ((channel as IRequestChannel).State != CommunicationState.Closed)
 						(channel as IRequestChannel).Close();
 				}
+				if (cf != null)
+					cf.Abort();
 				richTextBoxStatus.AppendText(ex.Message);
 			}
 		} //buttonInvoke_Click
@@ -118,8 +127,8 @@ namespace WcfClient1 {
 
 		/// <summary>
 		/// Returns a version only when both the envelope namespace and the Action element's
-		/// namespace are known, otherwise null. For example, SOAP 1.2 with WS-Addressing 1.0 gives
-		/// Soap12WSAddressing10.
+		/// namespace are known, otherwise null; a request without an Action element uses no
+		/// addressing. For example, SOAP 1.2 with WS-Addressing 1.0 gives Soap12WSAddressing10.
 		/// </summary>
 		private static MessageVersion GetMessageVersion(XElement root) {
 			// find the outermost envelope, either default or local name case
@@ -127,7 +136,7 @@ namespace WcfClient1 {
 			if (envelope != null) {
 				var envNS = envelope.Name.NamespaceName;
 				// find the outermost qualified Action element and pull the namespace off the name of that element
-				XElement action = envelope.Descendants().FirstOrDefault(e => e.Name.LocalName == "Action");
+				XElement action = envelope.Descendants().FirstOrDefault(e => e.Name.LocalName == "Action") ?? new XElement(XName.Get("Action", "http://schemas.microsoft.com/ws/2005/05/addressing/none"));
 				if (action != null) {
 					string addressingNS = action.Name.NamespaceName;
 					if (!string.IsNullOrEmpty(envNS) && !string.IsNullOrEmpty(addressingNS)) {
