@@ -7,7 +7,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// The controls that 001's VariablesPanel hosts, each built on its own under Xvfb.
+    /// The controls that the console's VariablesPanel hosts, each built on its own under Xvfb.
     /// </summary>
     public class ConsoleControlsTests
     {

@@ -9,8 +9,8 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 001's variables API, PrivoTo.MSCore.Services.This, which reads the stored defaultValue
-    /// through the given SQL.
+    /// The console's variables API, PrivoTo.MSCore.Services.This, which reads the stored
+    /// defaultValue through the given SQL.
     /// </summary>
     public class ConsoleServicesTests
     {

@@ -6,7 +6,8 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 002's jobs through EVar and EConfig on the self-hosted path (scope "*", environment 1).
+    /// The enterprise variables through EVar and EConfig on the self-hosted path (scope "*",
+    /// environment 1).
     /// </summary>
     public class EnterpriseVariablesTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 003: the form as its Program starts it, under Xvfb.
+    /// WcfClient1: the form as its Program starts it, under Xvfb.
     /// </summary>
     public class WcfClientTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 004's jobs: channels of the workflow transport, running workflows stored in the
+    /// The channels of the workflow transport, running workflows stored in the
     /// repository with category 1.
     /// </summary>
     public class WorkflowChannelTests

@@ -10,7 +10,8 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// 005's two jobs, each run as the README starts it: mono XamlTesterLauncher.exe FILE.
+    /// The tester's two ways, running a workflow and hosting a service, each run as the README
+    /// starts it: mono XamlTesterLauncher.exe FILE.
     /// </summary>
     public class XamlTesterTests
     {
