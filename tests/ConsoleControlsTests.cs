@@ -62,14 +62,14 @@ namespace Enterprise.Tests
             var grid = (DataGridView)control.Controls.Find("dataGridView", true)[0];
 
             grid.Rows.Add("toOrders", "Action", "urn:orders/Submit", "endpointTP", "1");
-            Assert.False(control.HasErros);
+            Assert.False(control.HasErrors);
             var config = control.XmlDocument;
 
             Assert.Contains("<filter name=\"toOrders\" filterType=\"Action\" filterData=\"urn:orders/Submit\" />", config);
             Assert.Contains("<filterTable name=\"routingTable1\">", config);
             Assert.Contains("<add filterName=\"toOrders\" endpointName=\"endpointTP\" priority=\"1\" />", config);
             grid.Rows.Add("toNotify", "MatchAll", null, null, null);
-            Assert.True(control.HasErros);
+            Assert.True(control.HasErrors);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace ManageableServicesConsole.UserControls
         /// <summary>
         /// True when a row lacks its filter name or its endpoint name.
         /// </summary>
-        public bool HasErros
+        public bool HasErrors
         {
             get { return this.Rows().Any(r => string.IsNullOrEmpty(r[0]) || string.IsNullOrEmpty(r[3])); }
         }

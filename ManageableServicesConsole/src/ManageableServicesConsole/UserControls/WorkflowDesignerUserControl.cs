@@ -101,9 +101,7 @@ namespace ManageableServicesConsole.UserControls
             
             // Returns an empty string when the designer holds no error item, meaning the last load
             // reported no error.
-            string xaml = (obj != null) ? (string)type.GetProperty("Message").GetValue(obj, null) : string.Empty;
-
-            return xaml;
+            return (obj != null) ? (string)type.GetProperty("Message").GetValue(obj, null) : string.Empty;
         }
 
         public bool DesignerReadOnly

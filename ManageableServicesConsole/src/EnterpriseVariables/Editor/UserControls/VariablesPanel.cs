@@ -15,7 +15,6 @@ namespace EnterpriseVariables.Editor.UserControls
         #region Fields
 
         string connectionString = null;
-        DataGridViewRow selectedRow = null;
         public WorkflowDesignerUserControl WorkflowDesigner
         {
             get { return workflowDesignerUserControl1; }
@@ -72,16 +71,16 @@ namespace EnterpriseVariables.Editor.UserControls
 
         private void tabControl1_Selected(object sender, TabControlEventArgs e)
         {
-            // Column 0 holds the variable id, column 2 the type, column 3 the value and column 6
-            // the category. The id is dynamic so it can be used directly as a condition and
-            // negated to set read-only.
-            dynamic variableId = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
+            // Column 0 holds the checked-out flag, column 2 the type, column 3 the value and
+            // column 6 the category. The flag is dynamic so it can be used directly as a
+            // condition and negated to set read-only.
+            dynamic checkedOut = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                 .FirstOrDefault(c => c.ColumnIndex == 0).Value;
             if (e.TabPage == tabPageVariables)
             {
-                if (variableId)
+                if (checkedOut)
                 {
-                    var valueValue = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
+                    var valueCell = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                         .FirstOrDefault(c => c.ColumnIndex == 3);
                     string valueText = null;
                     // Page index 1 is the editor the user just left. Its content is read back as
@@ -92,7 +91,7 @@ namespace EnterpriseVariables.Editor.UserControls
                         // The designer's error message is stored on the value cell. The XML and
                         // routing branches below test that cell's ErrorText, so a value with
                         // errors opens in plain text instead.
-                        valueValue.ErrorText = workflowDesignerUserControl1.GetErrorMessage();
+                        valueCell.ErrorText = workflowDesignerUserControl1.GetErrorMessage();
                     }
                     else if (tabControl1.TabPages[1] == tabPageXmlValue)
                         valueText = xmlNotepadPanelControl1.XmlNotepadForm.GetCurrentXmlDocument;
@@ -109,7 +108,7 @@ namespace EnterpriseVariables.Editor.UserControls
             {
                 var variableType = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                     .FirstOrDefault(c => c.ColumnIndex == 2);
-                var valueText = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
+                var valueCell = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                     .FirstOrDefault(c => c.ColumnIndex == 3);
                 var variableCategory = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                     .FirstOrDefault(c => c.ColumnIndex == 6);
@@ -130,8 +129,8 @@ namespace EnterpriseVariables.Editor.UserControls
                 {
                     try
                     {
-                        workflowDesignerUserControl1.DesignerReadOnly = !variableId;
-                        workflowDesignerUserControl1.Xaml = (string)valueText.Value;
+                        workflowDesignerUserControl1.DesignerReadOnly = !checkedOut;
+                        workflowDesignerUserControl1.Xaml = (string)valueCell.Value;
 
                         if (e.TabPage != tabPageXamlValue)
                         {
@@ -144,10 +143,10 @@ namespace EnterpriseVariables.Editor.UserControls
                             tabControl1.SelectTab(tabPageXamlValue);
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        richTextBox1.ReadOnly = !variableId;
-                        richTextBox1.Text = (string)valueText.Value;
+                        richTextBox1.ReadOnly = !checkedOut;
+                        richTextBox1.Text = (string)valueCell.Value;
                         if (e.TabPage != tabPageExpressionText)
                         {
                             tabControl1.TabPages.RemoveAt(1);
@@ -156,11 +155,11 @@ namespace EnterpriseVariables.Editor.UserControls
                         }
                     }
                 }
-                else if (variableCategory.Value.Equals("Variables") && variableType.Value.Equals("System.Xml.Linq.XElement") && string.IsNullOrEmpty(valueText.ErrorText))
+                else if (variableCategory.Value.Equals("Variables") && variableType.Value.Equals("System.Xml.Linq.XElement") && string.IsNullOrEmpty(valueCell.ErrorText))
                 {
                     try
                     {
-                        xmlNotepadPanelControl1.XmlNotepadForm.LoadXmlDocument((string)valueText.Value);
+                        xmlNotepadPanelControl1.XmlNotepadForm.LoadXmlDocument((string)valueCell.Value);
                         xmlNotepadPanelControl1.XmlNotepadForm.ExpandAll();
                         if (e.TabPage != tabPageXmlValue)
                         {
@@ -169,10 +168,10 @@ namespace EnterpriseVariables.Editor.UserControls
                             tabControl1.SelectTab(tabPageXmlValue);
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        richTextBox1.ReadOnly = !variableId;
-                        richTextBox1.Text = (string)valueText.Value;
+                        richTextBox1.ReadOnly = !checkedOut;
+                        richTextBox1.Text = (string)valueCell.Value;
                         if (e.TabPage != tabPageExpressionText)
                         {
                             tabControl1.TabPages.RemoveAt(1);
@@ -181,13 +180,13 @@ namespace EnterpriseVariables.Editor.UserControls
                         }
                     }
                 }
-                else if (variableCategory.Value.Equals("Routing") && variableType.Value.Equals("System.Xml.Linq.XElement") && string.IsNullOrEmpty(valueText.ErrorText))
+                else if (variableCategory.Value.Equals("Routing") && variableType.Value.Equals("System.Xml.Linq.XElement") && string.IsNullOrEmpty(valueCell.ErrorText))
                 {
                     try
                     {
-                        routingTableUserControl1.ReadOnly = !variableId;
+                        routingTableUserControl1.ReadOnly = !checkedOut;
 
-                        routingTableUserControl1.LoadXmlDocument((string)valueText.Value);
+                        routingTableUserControl1.LoadXmlDocument((string)valueCell.Value);
 
                         if (e.TabPage != tabPageRouter)
                         {
@@ -196,10 +195,10 @@ namespace EnterpriseVariables.Editor.UserControls
                             tabControl1.SelectTab(tabPageRouter);
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        richTextBox1.ReadOnly = !variableId;
-                        richTextBox1.Text = (string)valueText.Value;
+                        richTextBox1.ReadOnly = !checkedOut;
+                        richTextBox1.Text = (string)valueCell.Value;
                         if (e.TabPage != tabPageExpressionText)
                         {
                             tabControl1.TabPages.RemoveAt(1);
@@ -210,8 +209,8 @@ namespace EnterpriseVariables.Editor.UserControls
                 }
                 else
                 {
-                    richTextBox1.ReadOnly = !variableId;
-                    richTextBox1.Text = (string)valueText.Value;
+                    richTextBox1.ReadOnly = !checkedOut;
+                    richTextBox1.Text = (string)valueCell.Value;
                     if (e.TabPage != tabPageExpressionText)
                     {
                         tabControl1.TabPages.RemoveAt(1);
@@ -235,11 +234,11 @@ namespace EnterpriseVariables.Editor.UserControls
                 return;
             }
 
-            dynamic variableId = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
+            dynamic checkedOut = variablesUserControl1.SelectedRow.Cells.Cast<DataGridViewCell>()
                 .FirstOrDefault(c => c.ColumnIndex == 0).Value;
-            // Rows without an id in column 0 cannot leave the grid tab. Selected relies on this
-            // when it negates variableId to set read-only.
-            if (variableId == null)
+            // Rows without a checked-out flag in column 0 cannot leave the grid tab. Selected
+            // relies on this when it negates checkedOut to set read-only.
+            if (checkedOut == null)
             {
                 e.Cancel = true;
                 return;
@@ -251,7 +250,7 @@ namespace EnterpriseVariables.Editor.UserControls
                 {
                     // Leaving the routing editor is blocked while it reports errors. Otherwise the
                     // update dialog decides, and Cancel keeps the editor open.
-                    if (routingTableUserControl1.HasErros)
+                    if (routingTableUserControl1.HasErrors)
                     {
                         e.Cancel = true;
                         return;

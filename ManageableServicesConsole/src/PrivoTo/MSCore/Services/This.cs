@@ -23,14 +23,13 @@ namespace PrivoTo.MSCore.Services
 
         public static T GetItem<T>(string variableName, object index)
         {
-            var repository = ConnectionString;
             // A null application scope becomes "*", which matches only rows stored with the "*"
             // scope.
             var applicationScope = ApplicationScope; if (applicationScope == null) applicationScope = "*";
 
             // An unset environment scope is 0, so only rows with environment 0 match.
             var environmentScope = EnvironmentScope;
-            using (var repositoryContext = new DataContext(repository))
+            using (var repositoryContext = new DataContext(ConnectionString))
             {
                 // Rows for the exact scope and the wildcard scope can both match; the rows of the
                 // exact scope come first.
@@ -50,10 +49,9 @@ namespace PrivoTo.MSCore.Services
 
         public static T Get<T>(string variableName)
         {
-            var repository = ConnectionString;
             var applicationScope = ApplicationScope; if (applicationScope == null) applicationScope = "*";
             var environmentScope = EnvironmentScope;
-            using (var repositoryContext = new DataContext(repository))
+            using (var repositoryContext = new DataContext(ConnectionString))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
                      "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
@@ -70,10 +68,9 @@ namespace PrivoTo.MSCore.Services
 
         public static object Get(string variableName)
         {
-            var repository = ConnectionString;
             var applicationScope = ApplicationScope; if (applicationScope == null) applicationScope = "*";
             var environmentScope = EnvironmentScope;
-            using (var repositoryContext = new DataContext(repository))
+            using (var repositoryContext = new DataContext(ConnectionString))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
                      "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
@@ -87,14 +84,13 @@ namespace PrivoTo.MSCore.Services
 
         public static T Get<T>(string variableName, IDictionary<string, object> inputs)
         {
-            var repository = ConnectionString;
             var applicationScope = ApplicationScope;
             if (applicationScope == null) applicationScope = "*";
 
             var environmentScope = EnvironmentScope;
-            using (var repositoryContext = new DataContext(repository))
+            using (var repositoryContext = new DataContext(ConnectionString))
             {
-                var variable = repositoryContext.ExecuteQuery<Variables>(""+
+                var variable = repositoryContext.ExecuteQuery<Variables>(
                     "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +
                     " order by case when ApplicationScope = '*' then 1 else 0 end, case when EnvironmentScope = 0 then 1 else 0 end", variableName, applicationScope, environmentScope).FirstOrDefault();
                 if (variable == null)
@@ -148,12 +144,11 @@ namespace PrivoTo.MSCore.Services
         /// </summary>
         public static IDictionary<string, object> Exec(string variableName, IDictionary<string, object> inputs)
         {
-            var repository = ConnectionString;
             var applicationScope = ApplicationScope;
             if (applicationScope == null) applicationScope = "*";
 
             var environmentScope = EnvironmentScope;
-            using (var repositoryContext = new DataContext(repository))
+            using (var repositoryContext = new DataContext(ConnectionString))
             {
                 var variable = repositoryContext.ExecuteQuery<Variables>(
                      "select * from variables where Name = {0} and (ApplicationScope = '*' or ApplicationScope = {1}) and (EnvironmentScope = 0 or EnvironmentScope = {2})" +

@@ -20,8 +20,7 @@ namespace PrivoTo.MSCore.Services
                 Activity handler = ActivityXamlServices.Load(stream);
                 // Both paths stop the workflow after 60 seconds; with null inputs the overload
                 // without arguments is used.
-                var outputs = inputs != null ? WorkflowInvoker.Invoke(handler, inputs, TimeSpan.FromSeconds(60)) : WorkflowInvoker.Invoke(handler, TimeSpan.FromSeconds(60));
-                return outputs;
+                return inputs != null ? WorkflowInvoker.Invoke(handler, inputs, TimeSpan.FromSeconds(60)) : WorkflowInvoker.Invoke(handler, TimeSpan.FromSeconds(60));
             }
         }
 
@@ -34,7 +33,7 @@ namespace PrivoTo.MSCore.Services
         {
             // A name without a dot, or one whose first dot is at index 0, gets "System." in front,
             // so "Int32" becomes "System.Int32".
-            var runtimeType = variableType.IndexOf(".")>0 ? variableType : "System" + "." + variableType;
+            var runtimeType = variableType.IndexOf(".")>0 ? variableType : "System." + variableType;
             Type type = GetFullType(runtimeType);
 
             Type expression = typeof(VisualBasicValue<>).MakeGenericType(new Type[] { type });
