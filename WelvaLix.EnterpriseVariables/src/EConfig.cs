@@ -90,8 +90,8 @@ namespace WelvaLix.EnterpriseVariables
         /// </summary>
         public static string GetConnectionString(string aliasName, string defaultValue)
         {
-            var cs = aliasName.Trim('@');
-            var n = "{Default}" + cs;
+            var name = aliasName.Trim('@');
+            var key = "{Default}" + name;
 
 
             var machinesSection = ConfigurationManager.GetSection("ms.Environment/machines") as NameValueCollection;
@@ -99,14 +99,14 @@ namespace WelvaLix.EnterpriseVariables
             {
                 if (machinesSection.AllKeys.Contains(Environment.MachineName) == true)
                 {
-                    n = "{" + machinesSection[Environment.MachineName] + "}" + cs;
+                    key = "{" + machinesSection[Environment.MachineName] + "}" + name;
                 }
             }
             else
             {
                 // With no machines section the standard connectionStrings element is used instead,
                 // matched by exact, case-sensitive name.
-                var anyConnectionString = ConfigurationManager.ConnectionStrings.Cast<ConnectionStringSettings>().FirstOrDefault(s => s.Name.Equals(cs));
+                var anyConnectionString = ConfigurationManager.ConnectionStrings.Cast<ConnectionStringSettings>().FirstOrDefault(s => s.Name.Equals(name));
                 if (anyConnectionString != null)
                     return anyConnectionString.ConnectionString;
                 if (!string.IsNullOrEmpty(defaultValue))
@@ -115,7 +115,7 @@ namespace WelvaLix.EnterpriseVariables
                     throw new ConfigurationErrorsException(string.Format("Missing a connectionString '{0}' in the config file", aliasName));
             }
 
-            System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}' has an alias key = {2}", Environment.MachineName, cs, n));
+            System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}' has an alias key = {2}", Environment.MachineName, name, key));
 
 
             var connectionsSection = ConfigurationManager.GetSection("ms.Environment/dbConnections") as ConnectionStringsSection;
@@ -128,21 +128,21 @@ namespace WelvaLix.EnterpriseVariables
 
             // If the alias-prefixed entry is missing, the plain name is tried, and only then the
             // default.
-            if (connectionsSection.ConnectionStrings[n] == null)
+            if (connectionsSection.ConnectionStrings[key] == null)
             {
-                n = cs;
+                key = name;
 
-                if (connectionsSection.ConnectionStrings[n] == null && string.IsNullOrEmpty(defaultValue))
+                if (connectionsSection.ConnectionStrings[key] == null && string.IsNullOrEmpty(defaultValue))
                 {
-                    System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}' missing a connectionString for key = {2}", Environment.MachineName, cs, n));
-                    throw new ConfigurationErrorsException(string.Format("Missing a connectionString '{0}' in the  'ms.Environment/dbConnections' config section", n));
+                    System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}' missing a connectionString for key = {2}", Environment.MachineName, name, key));
+                    throw new ConfigurationErrorsException(string.Format("Missing a connectionString '{0}' in the  'ms.Environment/dbConnections' config section", key));
                 }
-                if (connectionsSection.ConnectionStrings[n] == null && !string.IsNullOrEmpty(defaultValue))
+                if (connectionsSection.ConnectionStrings[key] == null && !string.IsNullOrEmpty(defaultValue))
                     return defaultValue;
             }
 
-            var connectionStringValue = connectionsSection.ConnectionStrings[n].ConnectionString;
-            System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}': key = {2}", Environment.MachineName, cs, n));
+            var connectionStringValue = connectionsSection.ConnectionStrings[key].ConnectionString;
+            System.Diagnostics.Trace.WriteLine(string.Format("[{0}]GetConnectionString '{1}': key = {2}", Environment.MachineName, name, key));
             return connectionStringValue;
 
 

@@ -52,7 +52,7 @@ namespace WelvaLix.EnterpriseVariables
                 {
                     // The scope is set before the transaction opens, and the text it returns is
                     // written at the head of the trace line.
-                    string connectionString = VariablesHelper.SetScope();
+                    string hostingMode = VariablesHelper.SetScope();
 
                     using (TransactionScope tx = new TransactionScope())
                     {
@@ -62,7 +62,7 @@ namespace WelvaLix.EnterpriseVariables
 
                         // The connection string is traced only through HidePassword, so no
                         // password reaches trace listeners.
-                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
+                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
                         // Complete is called after the trace line, so an exception while reading
                         // or tracing leaves the transaction uncommitted when the scope is
                         // disposed.
@@ -78,7 +78,7 @@ namespace WelvaLix.EnterpriseVariables
 
             public T Item(Object index)
             {
-                string connectionString = VariablesHelper.SetScope();
+                string hostingMode = VariablesHelper.SetScope();
 
                 using (TransactionScope tx = new TransactionScope())
                 {
@@ -86,7 +86,7 @@ namespace WelvaLix.EnterpriseVariables
                     // expression runs with those inputs.
                     dynamic retVal = Inputs == null ? This.Get(Name) : This.Exec(Name, Inputs);
 
-                    Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
+                    Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
                     tx.Complete();
 
                     // Index lookup goes through reflection on an "Item" property of the runtime
@@ -100,13 +100,13 @@ namespace WelvaLix.EnterpriseVariables
             {
                 get
                 {
-                    string connectionString = VariablesHelper.SetScope();
+                    string hostingMode = VariablesHelper.SetScope();
 
                     using (TransactionScope tx = new TransactionScope())
                     {
                         string retVal = This.GetText(Name);
 
-                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
+                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
                         tx.Complete();
 
                         return retVal;
@@ -120,13 +120,13 @@ namespace WelvaLix.EnterpriseVariables
             {
                 get
                 {
-                    string connectionString = VariablesHelper.SetScope();
+                    string hostingMode = VariablesHelper.SetScope();
 
                     using (TransactionScope tx = new TransactionScope())
                     {
                         var retVal = This.GetVariable(Name);
 
-                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
+                        Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, Name));
                         tx.Complete();
 
                         return retVal;
@@ -143,26 +143,26 @@ namespace WelvaLix.EnterpriseVariables
         /// </summary>
         public static void SetValue<T>(String variableName, String expressionText)
         {
-            string connectionString = VariablesHelper.SetScope();
+            string hostingMode = VariablesHelper.SetScope();
 
             using (TransactionScope tx = new TransactionScope())
             {
                 This.Put<T>(variableName, expressionText);
 
-                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
+                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
                 tx.Complete();
             }
         }
 
         public static String GetValue(String variableName)
         {
-            string connectionString = VariablesHelper.SetScope();
+            string hostingMode = VariablesHelper.SetScope();
 
             using (TransactionScope tx = new TransactionScope())
             {
                 dynamic retVal = This.Get(variableName);
 
-                Trace.WriteLine((string.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, variableName)));
+                Trace.WriteLine(string.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
                 tx.Complete();
 
                 // The dynamic result is converted to string with Convert.ChangeType, so a stored
@@ -173,13 +173,13 @@ namespace WelvaLix.EnterpriseVariables
 
         public static T GetValue<T>(String variableName)
         {
-            string connectionString = VariablesHelper.SetScope();
+            string hostingMode = VariablesHelper.SetScope();
 
             using (TransactionScope tx = new TransactionScope())
             {
                 T retVal = This.Get<T>(variableName);
 
-                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
+                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
                 tx.Complete();
 
                 return retVal;
@@ -189,7 +189,7 @@ namespace WelvaLix.EnterpriseVariables
 
         public static T GetItem<T>(String variableName, Object index)
         {
-            string connectionString = VariablesHelper.SetScope();
+            string hostingMode = VariablesHelper.SetScope();
 
             using (TransactionScope tx = new TransactionScope())
             {
@@ -197,7 +197,7 @@ namespace WelvaLix.EnterpriseVariables
                 // the index's runtime type.
                 T retVal = This.GetItem<T>(variableName, (dynamic)index);
 
-                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
+                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
                 tx.Complete();
 
                 return retVal;
@@ -206,13 +206,13 @@ namespace WelvaLix.EnterpriseVariables
 
         public static IDictionary<String, Object> Exec(String variableName, IDictionary<String, Object> inputs)
         {
-            string connectionString = VariablesHelper.SetScope();
+            string hostingMode = VariablesHelper.SetScope();
 
             using (TransactionScope tx = new TransactionScope())
             {
                 IDictionary<String, Object> retVal = This.Exec(variableName, inputs);
 
-                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", connectionString, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
+                Trace.WriteLine(String.Format("{0}, connectionString = '{1}', applicationScope = {2}, variableName = {3}", hostingMode, HidePassword(This.ConnectionString), This.ApplicationScope, variableName));
                 tx.Complete();
 
                 return retVal;

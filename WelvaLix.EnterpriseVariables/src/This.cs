@@ -38,12 +38,11 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static T GetItem<T>(string variableName, object index)
         {
-            var connectionString = ConnectionString;
             // A null ApplicationScope is looked up as "*", so only wildcard or null-scoped rows
             // can match it.
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 // A row matches on a case-insensitive name, the current application scope or the
                 // "*" or null wildcard, and the current environment or 0. When a scoped row and a
@@ -65,10 +64,9 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static string GetText(string variableName)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -83,10 +81,9 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static string GetTypeName(string variableName)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -100,10 +97,9 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static Variable GetVariable(string variableName)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -113,7 +109,7 @@ namespace WelvaLix.EnterpriseVariables
                     throw new Exception(string.Format("Variable [{0}, {1}]{2} doesn't exist in the repository", ascope, escope, variableName));
                 // The fields are copied into a new Variable so that the result is not attached to
                 // the context disposed at the end of the using block.
-                var result = new Variable
+                return new Variable
                 {
                     id = variable.id,
                     name = variable.name,
@@ -130,7 +126,6 @@ namespace WelvaLix.EnterpriseVariables
                     @readonly = variable.@readonly,
                     updatedDT = variable.updatedDT
                 };
-                return result;
             }
         }
 
@@ -140,10 +135,9 @@ namespace WelvaLix.EnterpriseVariables
         /// </summary>
         internal static T Get<T>(string variableName)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -161,10 +155,9 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static void Put<T>(string variableName, string expressionText)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -195,10 +188,9 @@ namespace WelvaLix.EnterpriseVariables
 
         internal static object Get(string variableName)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -215,10 +207,9 @@ namespace WelvaLix.EnterpriseVariables
         /// </summary>
         internal static T Get<T>(string variableName, IDictionary<string, object> inputs)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0
@@ -254,10 +245,9 @@ namespace WelvaLix.EnterpriseVariables
         /// </summary>
         internal static IDictionary<string, object> Exec(string variableName, IDictionary<string, object> inputs)
         {
-            var connectionString = ConnectionString;
             var ascope = ApplicationScope ?? "*";
             var escope = EnvironmentScope;
-            using (var repository = new RepositoryDataContext(connectionString))
+            using (var repository = new RepositoryDataContext(ConnectionString))
             {
                 var variable = repository.Variables.OrderBy(v => v.applicationScope == "*" || v.applicationScope == null).ThenBy(v => v.environmentScope == 0)
                     .FirstOrDefault(v => String.Compare(v.name, variableName, true) == 0

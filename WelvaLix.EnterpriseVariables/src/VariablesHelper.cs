@@ -23,10 +23,9 @@ namespace WelvaLix.EnterpriseVariables
                 var activity = ActivityXamlServices.Load(xamlMemoryStream);
                 // Both branches stop the workflow with a TimeoutException after 60 seconds; the
                 // returned dictionary holds the workflow's output arguments.
-                var r = inputs == null ?
+                return inputs == null ?
                     WorkflowInvoker.Invoke(activity, TimeSpan.FromSeconds(60)) :
                     WorkflowInvoker.Invoke(activity, inputs, TimeSpan.FromSeconds(60));
-                return r;
             }
         }
         public static object Evaluation(string expressionText, string variableType)
@@ -45,10 +44,10 @@ namespace WelvaLix.EnterpriseVariables
             var t = GetFullType(yourVariableType);
 
             // Runtime magic:  return (t)activity.Result
-            Type type1 = typeof(VisualBasicValue<>).MakeGenericType(new Type[] { t });
+            Type expressionType = typeof(VisualBasicValue<>).MakeGenericType(new Type[] { t });
             // This builds a VisualBasicValue<T> for the type found at runtime, so the caller does
             // not need T at compile time.
-            var activity = (Activity)Activator.CreateInstance(type1, expressionText);
+            var activity = (Activity)Activator.CreateInstance(expressionType, expressionText);
 
             var settings = new VisualBasicSettings();
             // These imports decide which namespaces the expression text can use without qualifying
@@ -128,7 +127,7 @@ namespace WelvaLix.EnterpriseVariables
                         break;
                     }
                 }
-                if (type == null && throwOnError == true)
+                if (type == null && throwOnError)
                     throw new Exception(string.Format("Missing assembly reference for type = '{0}'", typeName));
             }
             return type;
@@ -187,20 +186,18 @@ namespace WelvaLix.EnterpriseVariables
                 {
                     // The machine name is compared without regard to case, but the application
                     // name must match exactly.
-                    var pt = dataContext.Targets.FirstOrDefault(t => String.Compare(t.name, Environment.MachineName, true) == 0 && t.deployedApplicationFullName.Equals(applicationRuntimeFullName));
+                    var target = dataContext.Targets.FirstOrDefault(t => String.Compare(t.name, Environment.MachineName, true) == 0 && t.deployedApplicationFullName.Equals(applicationRuntimeFullName));
 
-                    if (pt == null)
+                    if (target == null)
                         throw new Exception(String.Format("Target [{0}, {1}] doesn't exist in the repository. Please, register this machine and application into repository.", Environment.MachineName, applicationRuntimeFullName));
 
-                    res = Convert.ToString(pt.scope);
+                    res = Convert.ToString(target.scope);
                 }
                 System.Diagnostics.Trace.WriteLine(String.Format("[{0}]EnvironmentScope for application {1} has a value = {2}", Environment.MachineName, applicationRuntimeFullName, res));
                 Storage.CreateOrPut(Environment.MachineName, applicationRuntimeFullName, "EnvironmentScopeId", res);
             }
             // Throws FormatException when a cached value is not an integer.
-            var envScope = Convert.ToInt32(res);
-
-            return envScope;
+            return Convert.ToInt32(res);
         }
     }
 
