@@ -39,13 +39,13 @@ namespace WelvaLix.WorkflowChannel
             using (OperationContextScope scope = new OperationContextScope((OperationContext)null))
             {
                 BindingFlags bf = BindingFlags.Instance | BindingFlags.NonPublic;
-                object iwresult = scope.GetType().GetField("originalScope", bf).GetValue(scope);
-                if (iwresult != null)
+                object originalScope = scope.GetType().GetField("originalScope", bf).GetValue(scope);
+                if (originalScope != null)
                 {
-                    OperationContext uri = iwresult.GetType().GetField("originalContext", bf).GetValue(iwresult) as OperationContext;
-                    if (uri != null && uri.IncomingMessageProperties.ContainsKey("IncomingVia"))
+                    OperationContext originalContext = originalScope.GetType().GetField("originalContext", bf).GetValue(originalScope) as OperationContext;
+                    if (originalContext != null && originalContext.IncomingMessageProperties.ContainsKey("IncomingVia"))
                     {
-                        query = (uri.IncomingMessageProperties["IncomingVia"] as Uri).Query;
+                        query = (originalContext.IncomingMessageProperties["IncomingVia"] as Uri).Query;
                         query = query.Trim(new char[] { '?' });
                     }
                 }
@@ -148,13 +148,13 @@ namespace WelvaLix.WorkflowChannel
             Message requestMessage = null;
 
             BindingFlags bf = BindingFlags.Instance | BindingFlags.NonPublic;
-            Type irunar = typeof(WorkflowApplication).GetNestedType("RunAsyncResult", bf);
-            WorkflowApplication wfapp = irunar.BaseType.GetProperty("Instance", bf).GetValue(result, null) as WorkflowApplication;
+            Type runAsyncResultType = typeof(WorkflowApplication).GetNestedType("RunAsyncResult", bf);
+            WorkflowApplication wfapp = runAsyncResultType.BaseType.GetProperty("Instance", bf).GetValue(result, null) as WorkflowApplication;
 
             // The original request supplies the version and action for any fault reply.
             object proxyRpc = result.AsyncState.GetType().GetField("Rpc", bf).GetValue(result.AsyncState);
-            Type proxyRpcRequest = Type.GetType("System.ServiceModel.Dispatcher.ProxyRpc, System.ServiceModel, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
-            FieldInfo request = proxyRpcRequest.GetField("Request", bf);
+            Type proxyRpcType = Type.GetType("System.ServiceModel.Dispatcher.ProxyRpc, System.ServiceModel, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+            FieldInfo request = proxyRpcType.GetField("Request", bf);
             requestMessage = request.GetValue(proxyRpc) as Message;
 
             // Set before EndRun so the reply is built when the workflow finishes. Any state other
@@ -214,19 +214,19 @@ namespace WelvaLix.WorkflowChannel
         public static Message Run(WorkflowApplication wfa, TimeSpan timeout, Message request)
         {
             ManualResetEvent wfc = new ManualResetEvent(false);
-            Message requestMessage = null;
+            Message replyMessage = null;
 
             wfa.Completed = delegate(WorkflowApplicationCompletedEventArgs args)
             {
                 if (args.CompletionState == ActivityInstanceState.Faulted)       // unhandled exception
                 {
-                    requestMessage = Message.CreateMessage(request.Version,
+                    replyMessage = Message.CreateMessage(request.Version,
                         MessageFault.CreateFault(new FaultCode("Workflow"), args.TerminationException.Message),
                         request.Headers.Action + "Response");
                 }
                 else if (args.CompletionState == ActivityInstanceState.Canceled)   // workflow has been canceled
                 {
-                    requestMessage = Message.CreateMessage(request.Version,
+                    replyMessage = Message.CreateMessage(request.Version,
                         MessageFault.CreateFault(new FaultCode("Workflow"), "Workflow has been canceled"),
                         request.Headers.Action + "Response");
                 }
@@ -236,11 +236,11 @@ namespace WelvaLix.WorkflowChannel
 
                     if (args.Outputs != null && args.Outputs.Count > 0 && args.Outputs.ContainsKey(WfHelper.OutArgumentName) && args.Outputs[WfHelper.OutArgumentName] != null)
                     {
-                        requestMessage = args.Outputs[WfHelper.OutArgumentName] as Message;
+                        replyMessage = args.Outputs[WfHelper.OutArgumentName] as Message;
                     }
                     else
                     {
-                        requestMessage = Message.CreateMessage(request.Version,
+                        replyMessage = Message.CreateMessage(request.Version,
                              request.Headers.Action + "Response");
                     }
                 }
@@ -257,7 +257,7 @@ namespace WelvaLix.WorkflowChannel
             if (!wfc.WaitOne(timeout == TimeSpan.MaxValue ? Timeout.InfiniteTimeSpan : timeout))
                 throw new TimeoutException(string.Format("[{0}] Workflow has not been completed within {1}", wfa.Id, timeout));
 
-            return requestMessage;
+            return replyMessage;
         }
 
         /// <summary>

@@ -74,9 +74,7 @@ namespace WelvaLix.WorkflowChannel
             ThrowIfDisposedOrNotOpen();
             RemoteAddress.ApplyTo(message);
 
-            Message messageOut = WfHelper.WorkflowInvoker(message, connectionString, timeout);
-
-            return messageOut;
+            return WfHelper.WorkflowInvoker(message, connectionString, timeout);
         }
     }
 }

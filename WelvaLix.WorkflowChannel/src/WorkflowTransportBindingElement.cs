@@ -49,7 +49,7 @@ namespace WelvaLix.WorkflowChannel
 
         public override bool CanBuildChannelFactory<TChannel>(BindingContext context)
         {
-            return typeof(TChannel) == typeof(IOutputChannel) || typeof(TChannel) == typeof(IRequestChannel); ;
+            return typeof(TChannel) == typeof(IOutputChannel) || typeof(TChannel) == typeof(IRequestChannel);
         }
 
         public override bool CanBuildChannelListener<TChannel>(BindingContext context)
