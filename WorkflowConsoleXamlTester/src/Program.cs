@@ -34,7 +34,7 @@ namespace WorkflowConsoleXamlTester
             WorkflowServiceHost host = null;
             Console.Title = string.Format("Workflow host process {0}", Process.GetCurrentProcess().Id);
 
-            if (args == null || args.Count() < 2 || string.IsNullOrEmpty(args[0]) || string.IsNullOrEmpty(args[1]))
+            if (args == null || args.Length < 2 || string.IsNullOrEmpty(args[0]) || string.IsNullOrEmpty(args[1]))
                 throw new ArgumentNullException("Missing xaml definition");
 
             // The buffer size comes from the second argument and must parse as an Int32. The same
@@ -53,11 +53,11 @@ namespace WorkflowConsoleXamlTester
                     {
                         Trace.WriteLine(string.Format("ResolveInternalAssembly: missing = '{0}'", e.Name));
                         string dir = @"c:\temp\ManageableServicesConsole";
-                        string test = dir + "\\" + name + ".dll";
-                        if (File.Exists(test))
+                        string path = dir + "\\" + name + ".dll";
+                        if (File.Exists(path))
                         {
-                            Trace.WriteLine(string.Format("ResolveInternalAssembly: loading '{0}'", test));
-                            return Assembly.LoadFrom(test);
+                            Trace.WriteLine(string.Format("ResolveInternalAssembly: loading '{0}'", path));
+                            return Assembly.LoadFrom(path);
                         }
                     }
                     return null;
@@ -120,7 +120,7 @@ namespace WorkflowConsoleXamlTester
                                 syncEvent.Set();
                             };
 
-                            application.OnUnhandledException = new Func<WorkflowApplicationUnhandledExceptionEventArgs, UnhandledExceptionAction>(e =>
+                            application.OnUnhandledException = e =>
                             {
                                 Console.ForegroundColor = ConsoleColor.Red;
                                 Console.WriteLine("UnhandledException\r\n" + e.UnhandledException.ToString());
@@ -128,7 +128,7 @@ namespace WorkflowConsoleXamlTester
                                 // Terminate ends the instance. WorkflowApplication then raises
                                 // Completed, which signals the wait below.
                                 return UnhandledExceptionAction.Terminate;
-                            });
+                            };
 
                             application.Aborted = e =>
                             {
@@ -273,8 +273,7 @@ namespace WorkflowConsoleXamlTester
         /// </summary>
         static bool IsWorkflowService(string xaml)
         {
-            var r = new StringReader(xaml);
-            using (var reader = XmlReader.Create(r))
+            using (var reader = XmlReader.Create(new StringReader(xaml)))
             {
                 while (reader.Read())
                 {
@@ -296,8 +295,7 @@ namespace WorkflowConsoleXamlTester
             // Prefixes are collected in document order before the Receive is reached. A prefix
             // declared again replaces the earlier declaration.
             Dictionary<string, string> namespaces = new Dictionary<string, string>();
-            var r = new StringReader(xaml);
-            using (var reader = XmlReader.Create(r))
+            using (var reader = XmlReader.Create(new StringReader(xaml)))
             {
                 XamlXmlReader xamlReader = new XamlXmlReader(reader);
                 while (xamlReader.Read())
@@ -324,7 +322,7 @@ namespace WorkflowConsoleXamlTester
                                     // Text without a colon is used as the name as is. A prefix
                                     // never declared throws KeyNotFoundException.
                                     string[] parts = value.Split(new char[] { ':' }, 2);
-                                    return XName.Get((parts.Count() == 2) ? "{" + namespaces[parts[0]] + "}" + parts[1] : value);
+                                    return XName.Get((parts.Length == 2) ? "{" + namespaces[parts[0]] + "}" + parts[1] : value);
                                 }
                             }
                         }
